@@ -387,20 +387,20 @@ namespace MivaDex.Updater
 
                 //Add vars to POST
                 wwwUtils.wwwPostVars item = new wwwUtils.wwwPostVars();
-                item.type = wwwUtils.wwwVarType.String;
+                item.type = wwwUtils.wwwVarType.Field;
                 item.name = "application_name";
                 item.value = updateRequest.ApplicationName;
                 httpPost.wwwVars.Add(item);
 
                 //Add vars to POST
                 item = new wwwUtils.wwwPostVars();
-                item.type = wwwUtils.wwwVarType.String;
+                item.type = wwwUtils.wwwVarType.Field;
                 item.name = "guid";
                 item.value = updateRequest.Guid;
                 httpPost.wwwVars.Add(item);
 
                 //Response
-                WebResponse response = httpPost.getPostResponse(updateRequest.UpdateURL.AbsoluteUri, ProxyString, proxyPort);
+                WebResponse response = httpPost.getPostResponse(updateRequest.UpdateURL.AbsoluteUri, proxyUri == null ? null : proxyUri.Host, proxyPort);
 
                 //New XMLDocument from HTTP response
                 System.Xml.XmlDocument xDoc = new System.Xml.XmlDocument();
