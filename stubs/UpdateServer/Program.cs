@@ -31,12 +31,14 @@ namespace UpdateServer
             listener.Start();
             Thread answering = new Thread(delegate ()
             {
-                try
+                while (listener.IsListening)
                 {
-                    while (true)
+                    try
+                    {
                         Answer(listener.GetContext(), folder);
+                    }
+                    catch (Exception) { } // a request that failed, or the listener was closed
                 }
-                catch (Exception) { } // the listener was closed
             });
             answering.IsBackground = true;
             answering.Start();
