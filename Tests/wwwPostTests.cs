@@ -70,7 +70,7 @@ public class wwwPostTests
     {
         string url;
         HttpListener listener = Listen(out url);
-        Task<HttpListenerRequest> request = Answer(listener, 500, new MemoryStream());
+        Answer(listener, 500, new MemoryStream());
         wwwPost post = new wwwPost();
         post.wwwVars.Add(new wwwPostVars { type = wwwVarType.Field, name = "caption", value = "holiday" });
 
