@@ -37,7 +37,8 @@ namespace UpdateServer
                     {
                         Answer(listener.GetContext(), folder);
                     }
-                    catch (Exception) { } // a request that failed, or the listener was closed
+                    catch (ObjectDisposedException) { return; } // the listener was closed; Mono's IsListening stays true
+                    catch (Exception) { } // a request that failed, or the listener was being closed
                 }
             });
             answering.IsBackground = true;
