@@ -45,16 +45,18 @@ public class wwwPostTests
         post.wwwVars.Add(new wwwPostVars { type = wwwVarType.File, name = "photo", fileName = "photo.jpg", image = new Bitmap(40, 30) });
         CookieCollection cookieSource = new CookieCollection();
         cookieSource.Add(new Cookie("session", "abc", "/", "127.0.0.1"));
+        cookieSource.Add(new Cookie("server", "stale", "/", "127.0.0.1"));
         CookieCollection cookies;
         post.getPostResponse(url, cookieSource, out cookies).Close();
         listener.Close();
 
         Assert.Equal("TestAgent/1.0", (await request).UserAgent);
+        Assert.Equal("multipart/form-data; boundary=AaB03x", (await request).ContentType);
         // Latin-1 keeps one character a byte, so offsets in the text are offsets in the body.
         byte[] body = received.ToArray();
         string text = Encoding.GetEncoding("iso-8859-1").GetString(body);
         Assert.Contains("name=\"caption\"\r\n\r\nholiday\r\n", text);
-        string imageHeaders = "name=\"photo\"; filename=\"photo.jpg\"\r\nContent-Type: image/jpeg\r\nContent-Transfer-Encoding: binary\r\n\r\n";
+        string imageHeaders = "Content-Disposition: form-data; name=\"photo\"; filename=\"photo.jpg\"\r\nContent-Type: image/jpeg\r\nContent-Transfer-Encoding: binary\r\n\r\n";
         Assert.Contains(imageHeaders, text);
         int start = text.IndexOf(imageHeaders) + imageHeaders.Length;
         int end = text.IndexOf("\r\n" + post.contentBoundary, start);

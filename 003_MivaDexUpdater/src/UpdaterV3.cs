@@ -354,7 +354,7 @@ namespace MivaDex.Updater
                 xDoc.XmlResolver = null;
                 //Http web request
                 WebRequest httpRequest = WebRequest.Create(updateRequest.UpdateURL);
-                httpRequest.Headers.Set("UserAgent", "Selnoto.com Updater");
+                ((HttpWebRequest)httpRequest).UserAgent = "Selnoto.com Updater";
 
                 if (proxyUri != null && proxyPort != -1)
                 {
@@ -362,7 +362,10 @@ namespace MivaDex.Updater
                 }
 
                 WebResponse response = httpRequest.GetResponse();
-                xDoc.Load(response.GetResponseStream());
+                using (response)
+                {
+                    xDoc.Load(response.GetResponseStream());
+                }
 
                 ParseUpdateResponse(xDoc);
             }
@@ -405,7 +408,10 @@ namespace MivaDex.Updater
                 //New XMLDocument from HTTP response
                 System.Xml.XmlDocument xDoc = new System.Xml.XmlDocument();
                 xDoc.XmlResolver = null;
-                xDoc.Load(response.GetResponseStream());
+                using (response)
+                {
+                    xDoc.Load(response.GetResponseStream());
+                }
 
                 //Parse
                 ParseUpdateResponse(xDoc);

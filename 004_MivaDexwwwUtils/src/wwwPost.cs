@@ -69,8 +69,8 @@ namespace MivaDex.wwwUtils {
 		//all go through here..
 		public WebResponse getPostResponse(string url, string proxyUrl, int proxyPort, 
 			CookieCollection cookieSource, out CookieCollection cookies) {
-			// Cookies in the returned collection come from the response first, then from
-			// cookieSource.
+			// The returned collection holds cookieSource's cookies, each replaced by the response's
+			// cookie of the same name, domain and path, plus the response's other cookies.
 			HttpWebRequest hwRequest = (HttpWebRequest) WebRequest.Create(url);
 		
 			cookies = new CookieCollection();
@@ -86,13 +86,14 @@ namespace MivaDex.wwwUtils {
 			hwRequest.CookieContainer = new CookieContainer();
 			if (cookieSource != null) {
 				hwRequest.CookieContainer.Add(cookieSource);
+				cookies.Add(cookieSource);
 			}
 
 			HttpWebResponse response;
 
 			hwRequest.AllowWriteStreamBuffering = true;
 			hwRequest.Method = "POST";
-			hwRequest.ContentType = "multipart/form-data, boundary=AaB03x";
+			hwRequest.ContentType = "multipart/form-data; boundary=AaB03x";
 
 			hwRequest.UserAgent = agentString;
 
@@ -122,7 +123,7 @@ namespace MivaDex.wwwUtils {
 						byte[] bytes = imageData.ToArray();
 
 						// write the content disposition
-						writer.Write(Encoding.UTF8.GetBytes("Content-Disposition: file; name=\"" + item.name + "\"; filename=\"" + item.fileName + "\"\r\n"));
+						writer.Write(Encoding.UTF8.GetBytes("Content-Disposition: form-data; name=\"" + item.name + "\"; filename=\"" + item.fileName + "\"\r\n"));
 
 						// send the content type of the file (we're assuming jpeg)
 						writer.Write(Encoding.UTF8.GetBytes("Content-Type: image/jpeg\r\n"));
@@ -178,14 +179,12 @@ namespace MivaDex.wwwUtils {
 					cookies.Add(collect);
 				}
 			} catch (WebException e) {
+				if (e.Response != null) {
+					e.Response.Close();
+				}
 				throw new Exception("Error: " + e.Message);
 			}
 
-			// These cookies are added after the response cookies, so both sets come back to the
-			// caller.
-			if (cookieSource != null) {
-				cookies.Add(cookieSource);
-			}
 			return response;
 		}
 
