@@ -1,4 +1,4 @@
-// Stand-in update server, for trying the updater (003) where no real update server can be reached.
+// Stand-in update server, for trying the updater (MivaDex/Updater) where no real update server can be reached.
 // UpdateServer.exe PORT FOLDER answers on PORT from FOLDER, which holds FOLDER/NAME.xml for each
 // application NAME: a GET of /PATH gets FOLDER/PATH, a POST of the updater's multipart form gets
 // FOLDER/<application_name>.xml, and 404 where the file is missing. A request sent to it as a proxy
