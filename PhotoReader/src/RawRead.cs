@@ -16,7 +16,7 @@ namespace PhotoReader
         internal const int OPEN_EXISTING = 3;
         internal const int FILE_ATTRIBUTE_NORMAL = 0x80;
         private FileStream stream;
-        private SafeFileHandle h;
+        private SafeFileHandle handle;
         private long deviceSize;
 
         [DllImport("kernel32.dll", CharSet = CharSet.Auto, SetLastError = true)]
@@ -36,12 +36,12 @@ namespace PhotoReader
             this.deviceSize = devSize;
             // Share mode 0 asks for exclusive access, so the open fails while another handle to
             // the device is open.
-            h = CreateFile(deviceName, GENERIC_READ, 0, IntPtr.Zero, OPEN_EXISTING, FILE_ATTRIBUTE_NORMAL, new SafeFileHandle(IntPtr.Zero, true));
+            handle = CreateFile(deviceName, GENERIC_READ, 0, IntPtr.Zero, OPEN_EXISTING, FILE_ATTRIBUTE_NORMAL, new SafeFileHandle(IntPtr.Zero, true));
 
-            if (h.IsInvalid == false)
+            if (handle.IsInvalid == false)
             {
-                // The stream reads through the same handle as h.
-                stream = new FileStream(h, FileAccess.Read);
+                // The stream reads through the device handle.
+                stream = new FileStream(handle, FileAccess.Read);
                 return true;
             }
             else
@@ -73,7 +73,7 @@ namespace PhotoReader
             {
                 stream.Read(data, 0, readSize);
             }
-            catch (IOException ioe)//be weary of Seek errors when reading from the device
+            catch (IOException)//be weary of Seek errors when reading from the device
             {
                 // A failed read gives the same null as reaching the end of the device.
                 return null;
@@ -88,7 +88,7 @@ namespace PhotoReader
         /// </summary>
         public void Dispose()
         {
-            h.Close();
+            handle.Close();
             stream.Close();
         }
     }

@@ -77,8 +77,7 @@ namespace MivaDex.wwwUtils {
 
 			// The proxy is used only when both a proxy address and a port other than -1 are given.
 			if (proxyUrl != null && proxyPort != -1) {
-				WebProxy myProxy = new WebProxy(proxyUrl, proxyPort);
-				hwRequest.Proxy = myProxy;
+				hwRequest.Proxy = new WebProxy(proxyUrl, proxyPort);
 			}
 
 			// A container is always set so the response cookies get collected, even with no
@@ -175,8 +174,8 @@ namespace MivaDex.wwwUtils {
 				}
 
 				// Copying Cookies
-				foreach (Cookie collect in response.Cookies) {
-					cookies.Add(collect);
+				foreach (Cookie cookie in response.Cookies) {
+					cookies.Add(cookie);
 				}
 			} catch (WebException e) {
 				if (e.Response != null) {
